@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net;
 using System.Windows.Forms;
 
@@ -18,6 +19,8 @@ namespace SendWatsApp
 
         public WhatsAppMessage()
         {
+            Url = ConfigurationManager.AppSettings["Url"] ?? Url;
+            Token = ConfigurationManager.AppSettings["Token"] ?? Token;
         }
 
         /// <summary>
